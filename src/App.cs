@@ -9,7 +9,7 @@ namespace SongBackgrounds
         [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "8.0.1.0")]
         public void InitializeComponent()
         {
-            this.StartupUri = new System.Uri("MainWindow.xaml", System.UriKind.Relative);
+            this.StartupUri = new System.Uri("SongBackgroundsWindow.xaml", System.UriKind.Relative);
         }
 
         [System.STAThreadAttribute()]

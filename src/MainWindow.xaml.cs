@@ -74,7 +74,7 @@ namespace SongBackgrounds
             }
         }
 
-        internal int Score
+        public int Score
         {
             get => _score;
             set

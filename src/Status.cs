@@ -1,0 +1,11 @@
+namespace SongBackgrounds;
+
+public enum Status
+{
+    Init,
+    Busy,
+    PlaylistAutoUpdated,
+    PlaylistUpdated,
+    PlaylistSaved,
+    PlaylistNotUpdated
+}
