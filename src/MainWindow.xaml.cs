@@ -291,12 +291,12 @@ namespace SongBackgrounds
             SetStatus(Status.Busy, "Sorteren.");
             // Sort order: the "Opwekking" book first, then "Eigen Teksten", then the other books
             // by name. Within a book, songs sort by number as an integer, so "9" comes before
-            // "10", then by title.
+            // "10" and a song without a plain number comes last, then by title.
             _songRepository = _songRepository
                 .OrderBy(r => r.Bundel != "Opwekking")
                 .ThenBy(r => r.Bundel != "Eigen Teksten")
                 .ThenBy(r => r.Bundel)
-                .ThenBy(r => int.Parse(r.Nummer))
+                .ThenBy(r => int.TryParse(r.Nummer, out var nummer) ? nummer : int.MaxValue)
                 .ThenBy(r => r.Titel)
                 .ToList();
 

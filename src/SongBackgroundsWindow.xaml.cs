@@ -147,12 +147,12 @@ public partial class SongBackgroundsWindow : Window
 
         SetStatus(Status.Busy, "Sorteren.");
         // Sort order is Opwekking first, then Eigen Teksten, then other songbooks alphabetically,
-        // then by number as an integer so 10 follows 9, then by title.
+        // then by number as an integer so 10 follows 9 and a song without one comes last, then by title.
         _songRepository = _songRepository
             .OrderBy(r => r.Bundel != "Opwekking")
             .ThenBy(r => r.Bundel != "Eigen Teksten")
             .ThenBy(r => r.Bundel)
-            .ThenBy(r => int.Parse(r.Nummer))
+            .ThenBy(r => int.TryParse(r.Nummer, out var nummer) ? nummer : int.MaxValue)
             .ThenBy(r => r.Titel).ToList();
         // Only the top folder is searched here, and names are sorted ordinally, so "latest" is the
         // last name in that order and not the newest file date. With no playlists this is null and
