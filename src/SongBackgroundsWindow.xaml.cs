@@ -120,10 +120,10 @@ public partial class SongBackgroundsWindow : Window
                 break;
         }
 
-        WpfUtilities.Refresh(InfoTextBlock);
-        WpfUtilities.Refresh(StartButton);
-        WpfUtilities.Refresh(SaveButton);
-        WpfUtilities.Refresh(CloseButton);
+        InfoTextBlock.Refresh();
+        StartButton.Refresh();
+        SaveButton.Refresh();
+        CloseButton.Refresh();
     }
 
     private void StartButton_Click(object sender, RoutedEventArgs e)
