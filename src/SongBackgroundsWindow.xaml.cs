@@ -212,7 +212,7 @@ public partial class SongBackgroundsWindow : Window
 
     /// <summary>
     /// Turns a file name into a lookup key by lowercasing it and keeping only ASCII letters and
-    /// digits. For example "D:\Pics\Blue Sky-2.JPG" gives "blueskey2jpg" without the folder, so the
+    /// digits. For example "D:\Pics\Blue Sky-2.JPG" gives "bluesky2jpg" without the folder, so the
     /// same file found in another folder still matches.
     /// </summary>
     private static string? GetBackgroundKey(string backgroundFileName)
