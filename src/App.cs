@@ -5,16 +5,12 @@ namespace SongBackgrounds
 {
     public class App : Application
     {
-        [System.Diagnostics.DebuggerNonUserCode]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "8.0.1.0")]
         public void InitializeComponent()
         {
             this.StartupUri = new System.Uri("SongBackgroundsWindow.xaml", System.UriKind.Relative);
         }
 
-        [System.STAThreadAttribute()]
-        [System.Diagnostics.DebuggerNonUserCode]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "8.0.1.0")]
+        [STAThread]
         public static void Main()
         {
             App app = new App();
