@@ -372,8 +372,7 @@ namespace SongBackgrounds
             }
 
             var regex = new Regex("[^a-zA-Z0-9]");
-            var key = regex.Replace(backgroundFileNameWithoutPath.ToLowerInvariant(), string.Empty);
-            return key;
+            return regex.Replace(backgroundFileNameWithoutPath.ToLowerInvariant(), string.Empty);
         }
 
         private IEnumerable<string> GetPlaylistFileNames(bool includeSubDirs)
@@ -658,8 +657,7 @@ namespace SongBackgrounds
                 InitialDirectory = _backgroundsLocation,
                 Title = title
             };
-            var result = dialog.ShowDialog();
-            if (result == true)
+            if (dialog.ShowDialog() == true)
             {
                 _selectedBackground = dialog.FileName;
                 // Reuses the apply path, so the chosen file goes through the same XML and status
